@@ -17,6 +17,7 @@ public class EscapeMenu : MonoBehaviour
         {
             escapeMenuParent.SetActive(false);
             playerController.SetFPSController(true);
+            UIManager.b_enableHotkeys = true;
         });
 
         quitButton.onClick.AddListener(delegate ()
