@@ -7,10 +7,8 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The host's part: builds the scene's objects as the editor would set them, takes the typed
-/// commands and tells what the screen shows. Shaders and the splash are blank placeholders.
-/// </summary>
+// The host's part: builds the scene's objects as the editor would set them, takes the typed
+// commands and tells what the screen shows. Shaders and the splash are blank placeholders.
 public class Scene
 {
     public FPSController player;
@@ -170,9 +168,7 @@ public class Scene
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
     }
 
-    /// <summary>
-    /// Runs one typed command and returns what it has to say.
-    /// </summary>
+    // Runs one typed command and returns what it has to say.
     public string Run(string line)
     {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -189,9 +185,8 @@ public class Scene
                     Engine.Frame(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
                     return "";
                 case "set":
-                    return Change(words[1], words[2]);
                 case "click":
-                    return Reach(buttons[words[1]], words[1]) ?? Do(buttons[words[1]].onClick.Invoke);
+                    return Use(words[0] == "click" ? buttons[words[1]] : words[1] == "shoot" ? shoot : words[1] == "viewMode" ? viewMode : sliders[words[1]].slider, words);
                 case "show":
                     return Show();
             }
@@ -211,44 +206,37 @@ public class Scene
         return "";
     }
 
-    private string Change(string name, string value)
-    {
-        Component widget = name == "shoot" ? shoot : name == "viewMode" ? viewMode : sliders[name].slider;
-        return Reach(widget, name) ?? Do(() =>
-        {
-            if (widget == shoot)
-            {
-                shoot.isOn = bool.Parse(value);
-            }
-            else if (widget == viewMode)
-            {
-                viewMode.value = int.Parse(value);
-            }
-            else
-            {
-                sliders[name].slider.value = float.Parse(value, CultureInfo.InvariantCulture);
-            }
-        });
-    }
-
-    private static string Do(Action action)
-    {
-        action();
-        return "";
-    }
-
     // A widget on a panel that is not interactable, or on an inactive object, cannot be reached.
-    private static string Reach(Component widget, string name)
+    private static string Use(Component widget, string[] words)
     {
         for (Transform t = widget.transform; t != null; t = t.parent)
         {
             CanvasGroup group = t.GetComponent<CanvasGroup>();
             if (group != null && !group.interactable)
             {
-                return name + " cannot be reached: its panel is closed";
+                return words[1] + " cannot be reached: its panel is closed";
             }
         }
-        return widget.gameObject.activeInHierarchy ? null : name + " cannot be reached: the menu is closed";
+        if (!widget.gameObject.activeInHierarchy)
+        {
+            return words[1] + " cannot be reached: the menu is closed";
+        }
+        switch (widget)
+        {
+            case Button button:
+                button.onClick.Invoke();
+                break;
+            case Toggle toggle:
+                toggle.isOn = bool.Parse(words[2]);
+                break;
+            case TMP_Dropdown dropdown:
+                dropdown.value = int.Parse(words[2]);
+                break;
+            case Slider slider:
+                slider.value = float.Parse(words[2], CultureInfo.InvariantCulture);
+                break;
+        }
+        return "";
     }
 
     public string Show()

@@ -57,19 +57,15 @@ public class SceneTests
         Assert.Equal(5, Graphics.blits.Last().pass);
         Run("key Alpha2");
         Assert.Equal(4, Graphics.blits.Last().pass);
-        Run("click bloomDefaults", "click bloomX", "run 10");
+        Run("key E", "click bloomDefaults", "click bloomX", "run 10");
         Assert.Equal(1f, scene.bloom.threshold);
         Assert.Equal("0.7", Label("uiScale"));
         Assert.Equal(0f, scene.bloomPanel.alpha);
-        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         Assert.Equal("threshold cannot be reached: its panel is closed", scene.Run("set threshold 2"));
-    }
-
-    [Fact]
-    public void ClosingOnePanelOfTwoKeepsTheCursorFree()
-    {
-        Run("run 31", "key Q", "key E", "click bloomX");
+        // The fountain panel keeps the cursor free until it closes too.
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
+        Run("click fountainX");
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
     }
 
     // The bloom chain on a 16x8 source.
@@ -125,7 +121,7 @@ public class SceneTests
         Vector3 velocity = shots[0].velocity;
         Assert.Equal(12.3f * MathF.Sin(60f * Mathf.Deg2Rad), velocity.y, 3);
         Assert.Equal(12.3f, velocity.magnitude, 3);
-        Run("click fountainDefaults", "click fountainX");
+        Run("click fountainDefaults");
         Assert.Equal(0.2f, scene.shooter.fireDelay);
         Assert.Equal("5", Label("angle"));
         Assert.NotEmpty(Shots(12));

@@ -1,6 +1,5 @@
-// Stand-in for Unity's engine: the UI widgets, their events, TextMesh Pro's text and dropdown, and
-// the scene manager.
-// Values fire onValueChanged only when they change.
+// Stand-in for Unity's engine: the UI widgets and their events, TextMesh Pro's text and dropdown,
+// and the scene manager. A widget's value fires onValueChanged only when it changes.
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
@@ -23,6 +22,14 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) => calls += call;
 
         public void Invoke(T0 arg0) => calls?.Invoke(arg0);
+
+        // Stores a widget's new value and tells the listeners, when it changes.
+        internal void Set(ref T0 field, T0 value)
+        {
+            if (Equals(field, value)) return;
+            field = value;
+            Invoke(value);
+        }
     }
 }
 
@@ -43,12 +50,7 @@ namespace UnityEngine.UI
         public bool isOn
         {
             get => on;
-            set
-            {
-                if (value == on) return;
-                on = value;
-                onValueChanged.Invoke(value);
-            }
+            set => onValueChanged.Set(ref on, value);
         }
     }
 
@@ -66,10 +68,7 @@ namespace UnityEngine.UI
             set
             {
                 float v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = Mathf.Round(v);
-                if (v == current) return;
-                current = v;
-                onValueChanged.Invoke(v);
+                onValueChanged.Set(ref current, wholeNumbers ? Mathf.Round(v) : v);
             }
         }
     }
@@ -101,12 +100,7 @@ namespace TMPro
         public int value
         {
             get => current;
-            set
-            {
-                if (value == current) return;
-                current = value;
-                onValueChanged.Invoke(value);
-            }
+            set => onValueChanged.Set(ref current, value);
         }
     }
 }
