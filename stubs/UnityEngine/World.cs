@@ -40,8 +40,6 @@ public class Material : Object
     public void SetTexture(string name, RenderTexture value) => values[name] = value;
 
     public float GetFloat(string name) => (float)values[name];
-
-    public RenderTexture GetTexture(string name) => (RenderTexture)values[name];
 }
 
 public class RenderTexture : Object
