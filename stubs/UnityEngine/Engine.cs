@@ -147,11 +147,12 @@ public class Object
     {
         GameObject copy = new GameObject(original.name + "(Clone)");
         Dictionary<Object, Object> map = new Dictionary<Object, Object> { [original] = copy, [original.transform] = copy.transform };
-        foreach (Component c in original.components.Where(c => c != original.transform))
+        List<Component> parts = original.components.Where(c => c != original.transform).ToList();
+        foreach (Component c in parts)
         {
             map[c] = copy.AddComponent(c.GetType());
         }
-        foreach (Component c in original.components.Where(c => c != original.transform))
+        foreach (Component c in parts)
         {
             for (Type t = c.GetType(); t != typeof(Object); t = t.BaseType)
             {
