@@ -80,6 +80,11 @@ public class UIManager : MonoBehaviour
       {
         canvasGroup.alpha = i;
         yield return waitForFixedUpdate;
+        // A later call for this panel takes over the fade.
+        if (canvasGroup.interactable != state)
+        {
+          yield break;
+        }
       }
       canvasGroup.alpha = 1.0f;
     }
@@ -89,6 +94,11 @@ public class UIManager : MonoBehaviour
       {
         canvasGroup.alpha = i;
         yield return waitForFixedUpdate;
+        // A later call for this panel takes over the fade.
+        if (canvasGroup.interactable != state)
+        {
+          yield break;
+        }
       }
       canvasGroup.alpha = 0.0f;
     }
