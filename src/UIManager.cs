@@ -144,9 +144,10 @@ public class UIManager : MonoBehaviour
       playerController.SetFPSController(!playerController.enabled);
       playerController.enabled = !playerController.enabled;
     }
-    // GetKey fires every frame while held, so the scene reload is requested repeatedly.
-    if (Input.GetKey(KeyCode.Backspace))
+    // One reload a press; the reloaded scene turns the hotkeys on after its own fade.
+    if (Input.GetKeyDown(KeyCode.Backspace))
     {
+      b_enableHotkeys = false;
       UnityEngine.SceneManagement.SceneManager.LoadScene(0);
     }
   }
