@@ -41,6 +41,11 @@ public class BloomEffect : MonoBehaviour
         bloom.hideFlags = HideFlags.HideAndDontSave;
     }
 
+    private void OnDestroy()
+    {
+        Destroy(bloom);
+    }
+
     public void ChangeViewMode(int mode)
     {
         viewMode = mode;

@@ -31,6 +31,11 @@ public class DepthTextureRender : MonoBehaviour
         Graphics.Blit(source, destination, depth);
     }
 
+    void OnDestroy()
+    {
+        Destroy(depth);
+    }
+
 	public void UpdateDepthCamFarPlaneScale(float newFarplaneScale)
 	{
         depthCam.farClipPlane = baseFarPlane * newFarplaneScale;
