@@ -7,7 +7,7 @@ using Xunit;
 // The engine stand-in and the scripts' statics are shared: one test at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One test a job of ../shared/jobs.md, through the scene as the start builds it.
+// One test for each thing the scene does, through the scene as the start builds it.
 public class SceneTests
 {
     private readonly Scene scene = new Scene();
